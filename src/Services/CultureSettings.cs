@@ -1,0 +1,7 @@
+namespace ELDELIA.Blazor.Components.Services
+{    
+    public class CultureSettings
+    {
+        public string Name { get; set; } = string.Empty;
+    }
+}

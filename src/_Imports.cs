@@ -1,0 +1,14 @@
+using ELDELIA.Blazor.Components.Interops;
+using ELDELIA.Blazor.Components.Models.Dialog;
+using ELDELIA.Blazor.Components.Models.Toast;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
+
+namespace ELDELIA.Blazor.Components;
+
+public class _Imports : ComponentBase
+{
+    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    {
+    }
+}
