@@ -20,10 +20,10 @@ public class ChangeEmailModal : ComponentBase
         builder.AddComponentParameter(2, "Title", Title);
         builder.AddComponentParameter(3, "YesText", YesText);
         builder.AddComponentParameter(4, "NoText", ChangeEmailModalResx.Cancel);
-        builder.AddComponentParameter(5, "OnYesClick", EventCallback.Factory.Create(this, new Func<Task>(OnYesClickAsync)));
+        builder.AddComponentParameter(5, "YesClick", EventCallback.Factory.Create(this, new Func<Task>(OnYesClickAsync)));
         builder.AddComponentParameter(6, "Size", ModalSize.Default);
         builder.AddComponentParameter(7, "ValidationSummaryEnabled", ValidationSummaryEnabled);
-        builder.AddComponentParameter(8, "OnShow", EventCallback.Factory.Create(this, new Action(OnShow)));
+        builder.AddComponentParameter(8, "Show", EventCallback.Factory.Create(this, new Action(OnShow)));
         builder.AddComponentParameter(9, "ChildContent", (RenderFragment)(body =>
         {
             if (DisplayEmailValidationText)

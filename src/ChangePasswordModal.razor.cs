@@ -20,10 +20,10 @@ public class ChangePasswordModal : ComponentBase
         builder.AddComponentParameter(3, "YesText", ChangePasswordModalResx.Update);
         builder.AddComponentParameter(4, "YesCssClass", "event-change-password");
         builder.AddComponentParameter(5, "NoText", ChangePasswordModalResx.Cancel);
-        builder.AddComponentParameter(6, "OnYesClick", EventCallback.Factory.Create(this, new Func<Task>(OnYesClickAsync)));
+        builder.AddComponentParameter(6, "YesClick", EventCallback.Factory.Create(this, new Func<Task>(OnYesClickAsync)));
         builder.AddComponentParameter(7, "Size", ModalSize.Default);
         builder.AddComponentParameter(8, "ValidationSummaryEnabled", ValidationSummaryEnabled);
-        builder.AddComponentParameter(9, "OnShow", EventCallback.Factory.Create(this, new Action(OnShow)));
+        builder.AddComponentParameter(9, "Show", EventCallback.Factory.Create(this, new Action(OnShow)));
         builder.AddComponentParameter(10, "ChildContent", (RenderFragment)(body =>
         {
             if (CurrentPasswordVisible)

@@ -3,7 +3,6 @@ using ELDELIA.Blazor.Components.Services;
 using ELDELIA.Utilities;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
-using Microsoft.AspNetCore.Components.Lifetime;
 using Microsoft.JSInterop;
 
 namespace ELDELIA.Blazor.Components;

@@ -2,7 +2,6 @@ using ELDELIA.Blazor.Components.Interops;
 using ELDELIA.Blazor.Components.Models.Attributes;
 using ELDELIA.Blazor.Components.Models;
 using ELDELIA.Blazor.Components.Services;
-using ELDELIA.Blazor.JSInterop.History;
 using ELDELIA.Blazor.JSInterop.Scroll;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.RenderTree;
@@ -141,7 +140,7 @@ namespace ELDELIA.Blazor.Components
             {
                 NavigationManager.LocationChanged -= NavigationManager_LocationChanged;
                 await ScrollInterop.CancelScrollAsync();
-                await HistoryInterop.PushStateAsync(HISTORY_ENTRY_STATE);
+                await HistoryInterop.PushStateAsync(HISTORY_ENTRY_STATE, null);
                 NavigationManager.LocationChanged += NavigationManager_LocationChanged;
             }
             _HistoryModalEventListener = true;

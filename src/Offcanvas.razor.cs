@@ -2,7 +2,6 @@
 
 using ELDELIA.Blazor.Components.Interops;
 using ELDELIA.Blazor.Components.Services;
-using ELDELIA.Blazor.JSInterop.History;
 using ELDELIA.Blazor.JSInterop.Scroll;
 
 using Microsoft.AspNetCore.Components;

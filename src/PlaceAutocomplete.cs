@@ -1,7 +1,6 @@
 using ELDELIA.Blazor.Components.Interops;
 using ELDELIA.Blazor.Components.Models;
 using ELDELIA.Blazor.JSInterop.Geolocation;
-using ELDELIA.Blazor.Models.Extensions;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;

@@ -7,7 +7,6 @@
  * detection happens on first render and decides both Enter-to-send and focusing after sending.
  */
 using ELDELIA.Blazor.Components.Interops;
-using ELDELIA.Blazor.JSInterop.Device;
 using ELDELIA.Blazor.Components.Services;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;

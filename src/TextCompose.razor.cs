@@ -11,7 +11,6 @@
 using ELDELIA.Blazor.Components.Models;
 using ELDELIA.Blazor.Components.Resources;
 using ELDELIA.Blazor.Components.Services;
-using ELDELIA.Blazor.JSInterop.Device;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;

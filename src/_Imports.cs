@@ -1,6 +1,5 @@
 using ELDELIA.Blazor.Components.Interops;
 using ELDELIA.Blazor.Components.Models.Dialog;
-using ELDELIA.Blazor.Components.Models.Toast;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 
