@@ -110,7 +110,7 @@ namespace ELDELIA.Blazor.Components
         {
             //  When the user is navigating away from the page with a modal opened,
             //  hide the modal so right after the user click back button he is not faced with a opened modal from the last page
-            if (_Disposed is false && IsShown && e.IsNavigationIntercepted is false)
+            if (_Disposed is false && IsShown)
             {
                 _HistoryModalEventListener = false;
                 await HideAsync();

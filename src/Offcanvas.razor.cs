@@ -163,7 +163,7 @@ public class Offcanvas : ComponentBase, IAsyncDisposable
     /// </summary>
     private async void NavigationManager_LocationChanged(object? sender, LocationChangedEventArgs e)
     {
-        if (!_Disposed && IsShown && !e.IsNavigationIntercepted)
+        if (!_Disposed && IsShown)
         {
             _HistoryOffcanvasEventListener = false;
             await HideAsync();

@@ -32,7 +32,7 @@ namespace ELDELIA.Blazor.Components.Services
             else
             {
                 // Load local User here
-                user = await LoadLocalUserAsync();
+                user = await LoadLocalUserAsync(options);
             }
 
             return user;
@@ -60,12 +60,12 @@ namespace ELDELIA.Blazor.Components.Services
             }
         }
 
-        public async Task<ClaimsPrincipal> LoadLocalUserAsync()
+        public async Task<ClaimsPrincipal> LoadLocalUserAsync(RemoteAuthenticationUserOptions? options = null)
         {
             var service = _Services.GetRequiredService<ILocalStorageService>();
             var datas = await service.GetItemAsync<ClaimData[]>(strUserAccount);
             return datas is not null
-                ? new ClaimsPrincipal(new ClaimsIdentity(datas.Select(c => new Claim(c.Type, c.Value)), "appAuth"))
+                ? new ClaimsPrincipal(new ClaimsIdentity(datas.Select(c => new Claim(c.Type, c.Value)), "appAuth", options?.NameClaim ?? ClaimsIdentity.DefaultNameClaimType, options?.RoleClaim ?? ClaimsIdentity.DefaultRoleClaimType))
                 : new ClaimsPrincipal(new ClaimsIdentity());
         }
 
