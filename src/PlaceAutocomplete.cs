@@ -118,6 +118,7 @@ public class PlaceAutocomplete: ComponentBase, IAsyncDisposable
         Value.Lat = item.Lat;
         Value.Lng = item.Lng;
         Value.FormattedAddress = item.FormattedAddress;
+        _Text = item.FormattedAddress;
         await ValueChanged.InvokeAsync(Value);
         StartValidate();
     }

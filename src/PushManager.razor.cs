@@ -57,7 +57,7 @@ public class PushManager : ComponentBase
 		try
 		{
 			await InitAsync();
-			if (_Permission == PermissionState.Denied)
+			if (!_IsSupported || _Permission == PermissionState.Denied)
 			{
 				ShowModalAsync();
 			}
@@ -119,6 +119,7 @@ public class PushManager : ComponentBase
 	/// </summary>
 	private async Task ShowModalAsync()
 	{
+		StateHasChanged();
 		if (_Modal is not null) await _Modal.ShowAsync();
 	}
 

@@ -52,4 +52,7 @@ builder.Services.AddOidcAuthentication(options =>
 }).AddAccountClaimsPrincipalFactory<OfflineAccountClaimsPrincipalFactoryService>();
 builder.Services.AddScoped<OfflineAccountClaimsPrincipalFactoryService>();
 
-await builder.Build().RunAsync();
+// The culture (route, query string, cookie or browser) is set before the app runs
+var host = builder.Build();
+await host.Services.GetRequiredService<CultureService>().InitAsync();
+await host.RunAsync();

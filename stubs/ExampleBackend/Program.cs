@@ -36,6 +36,9 @@ app.UseAuthorization();
 
 app.MapIdentityEndpoints();
 app.MapOidcEndpoints();
+app.MapPlacesEndpoints();
+app.MapPushEndpoints();
+app.MapModerationEndpoints();
 
 // Attachments: stored in memory by Upload, served by Preview (inline) and Download (as a file)
 var attachments = new ConcurrentDictionary<long, (string Name, string ContentType, byte[] Data)>();
@@ -49,7 +52,7 @@ app.MapPost("/Attachment/Upload", async (HttpRequest request) =>
         await file.CopyToAsync(ms);
         var id = Interlocked.Increment(ref lastAttachmentId);
         attachments[id] = (file.FileName, file.ContentType, ms.ToArray());
-        saved.Add(new AttachmentModel { AttachmentId = id, Type = file.ContentType, Size = ms.Length, Metadata = file.FileName });
+        saved.Add(new AttachmentModel { AttachmentId = id, Type = file.ContentType, Size = ms.Length, Metadata = System.Text.Json.JsonSerializer.Serialize(new { Name = file.FileName }) });
     }
     return saved;
 }).DisableAntiforgery();
@@ -57,6 +60,7 @@ app.MapGet("/Attachment/Preview/{id:long}", (long id) =>
     attachments.TryGetValue(id, out var a) ? Results.File(a.Data, a.ContentType) : Results.NotFound());
 app.MapGet("/Attachment/Download/{id:long}", (long id) =>
     attachments.TryGetValue(id, out var a) ? Results.File(a.Data, a.ContentType, a.Name) : Results.NotFound());
+app.MapChatEndpoints(attachments, () => Interlocked.Increment(ref lastAttachmentId));
 
 app.MapFallbackToFile("index.html");
 

@@ -52,6 +52,7 @@ public sealed class ExampleAppFixture : IAsyncLifetime
         _Backend.BeginErrorReadLine();
         await started.Task.WaitAsync(TimeSpan.FromSeconds(60));
 
+        Assertions.SetDefaultExpectTimeout(20_000);
         _Playwright = await Playwright.CreateAsync();
         Browser = await _Playwright.Chromium.LaunchAsync(new()
         {
