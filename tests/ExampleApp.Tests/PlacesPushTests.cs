@@ -80,6 +80,8 @@ public class PlacesPushTests(ExampleAppFixture app)
         var page = await PageAsync("push", FakePushService);
         await page.ClickAsync("#push-subscribe");
         await Assertions.Expect(page.Locator(".modal.show")).ToContainTextAsync("Cliquez sur Autoriser dans la fenêtre de votre navigateur");
+        // The user answers once the request has appeared: Bootstrap ignores a hide while the modal is still fading in
+        await page.Locator(".modal.show").EvaluateAsync("m => Promise.all(m.getAnimations({ subtree: true }).map(a => a.finished))");
         await page.EvaluateAsync("allowNotifications()");
         await Assertions.Expect(page.Locator(".modal.show")).ToHaveCountAsync(0);
         await Assertions.Expect(page.Locator("#push-message")).ToHaveTextAsync("Notifications activées.");
