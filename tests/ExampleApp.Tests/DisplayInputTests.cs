@@ -6,20 +6,10 @@ namespace ExampleApp.Tests;
 [Collection(nameof(ExampleAppFixture))]
 public class DisplayInputTests(ExampleAppFixture app)
 {
-    /// <summary>
-    /// A page of the example, once the app has started (which takes longer than an expectation waits while the tests share the cores)
-    /// </summary>
-    private async Task<IPage> OpenAsync(string path)
-    {
-        var page = await app.NewPageAsync(path);
-        await page.Locator("main h1").WaitForAsync();
-        return page;
-    }
-
     [Fact]
     public async Task Avatar_ShowsTheInitialsInThePaletteColourOfTheName_OrThePicture()
     {
-        var page = await OpenAsync("display");
+        var page = await app.NewPageAsync("display");
         var initials = page.Locator("#avatar-initials");
         await Assertions.Expect(initials).ToHaveTextAsync("AM");
         // Colors.GetColorFromPalette("Alice Martin") is #2f9e77
@@ -31,7 +21,7 @@ public class DisplayInputTests(ExampleAppFixture app)
     [Fact]
     public async Task UserItem_GivesTheClickToTheHost()
     {
-        var page = await OpenAsync("display");
+        var page = await app.NewPageAsync("display");
         await page.ClickAsync("#user-item .item");
         await Assertions.Expect(page.Locator("#user-item-clicked")).ToHaveTextAsync("Alice Martin");
     }
@@ -39,7 +29,7 @@ public class DisplayInputTests(ExampleAppFixture app)
     [Fact]
     public async Task Spinner_ShowsEachType()
     {
-        var page = await OpenAsync("display");
+        var page = await app.NewPageAsync("display");
         foreach (var (type, classes) in new[] { ("Border", "spinner-border"), ("BorderSM", "spinner-border spinner-border-sm"), ("Grow", "spinner-grow"), ("GrowSM", "spinner-grow spinner-grow-sm") })
         {
             await Assertions.Expect(page.Locator("#spinner-" + type)).ToHaveClassAsync(classes);
@@ -50,7 +40,7 @@ public class DisplayInputTests(ExampleAppFixture app)
     [Fact]
     public async Task ErrorUnknown_GoesBackToTheHomePage()
     {
-        var page = await OpenAsync("display");
+        var page = await app.NewPageAsync("display");
         await page.ClickAsync("text=Retour à l'accueil");
         await page.WaitForURLAsync(app.BaseUrl);
     }
@@ -58,7 +48,7 @@ public class DisplayInputTests(ExampleAppFixture app)
     [Fact]
     public async Task Label_ReadsTheDisplayAttribute_AlsoThroughMetadataType()
     {
-        var page = await OpenAsync("display");
+        var page = await app.NewPageAsync("display");
         await Assertions.Expect(page.Locator("#label-display")).ToHaveTextAsync("Nom complet");
         await Assertions.Expect(page.Locator("#label-metadata")).ToHaveTextAsync("Motif du signalement");
     }
@@ -66,7 +56,7 @@ public class DisplayInputTests(ExampleAppFixture app)
     [Fact]
     public async Task FormWithPassword_ShowsTheErrorsGivenToDisplayErrors_ThenSubmits()
     {
-        var page = await OpenAsync("display");
+        var page = await app.NewPageAsync("display");
         await page.FillAsync("#Password", "court");
         await page.FillAsync("#PasswordConfirm", "court");
         await page.ClickAsync("#password-submit");
@@ -82,7 +72,7 @@ public class DisplayInputTests(ExampleAppFixture app)
     [Fact]
     public async Task InputSelectEnum_BindsTheModel()
     {
-        var page = await OpenAsync("inputs");
+        var page = await app.NewPageAsync("inputs");
         await page.SelectOptionAsync("#inputs-color", new SelectOptionValue { Label = "Bleu ciel" });
         await Assertions.Expect(page.Locator("#inputs-color-value")).ToHaveTextAsync("BleuCiel");
     }
@@ -90,7 +80,7 @@ public class DisplayInputTests(ExampleAppFixture app)
     [Fact]
     public async Task InputRadioEnum_BindsTheModel()
     {
-        var page = await OpenAsync("inputs");
+        var page = await app.NewPageAsync("inputs");
         await page.Locator("#inputs-size").GetByLabel("Très grande").CheckAsync();
         await Assertions.Expect(page.Locator("#inputs-size-value")).ToHaveTextAsync("TresGrande");
     }
@@ -98,7 +88,7 @@ public class DisplayInputTests(ExampleAppFixture app)
     [Fact]
     public async Task InputCheckboxEnum_BindsTheFlags()
     {
-        var page = await OpenAsync("inputs");
+        var page = await app.NewPageAsync("inputs");
         var days = page.Locator("#inputs-days");
         await days.GetByLabel("Lundi").CheckAsync();
         await days.GetByLabel("Mercredi").CheckAsync();
@@ -110,7 +100,7 @@ public class DisplayInputTests(ExampleAppFixture app)
     [Fact]
     public async Task InputSelectDate_BindsTheDate_ShownInTheCurrentCulture()
     {
-        var page = await OpenAsync("inputs");
+        var page = await app.NewPageAsync("inputs");
         var date = page.Locator("#inputs-date");
         await date.GetByLabel("Jour").SelectOptionAsync("5");
         await date.GetByLabel("Mois").SelectOptionAsync("3");
@@ -134,7 +124,7 @@ public class DisplayInputTests(ExampleAppFixture app)
     [Fact]
     public async Task InputFileUpload_ResizesTwoImages_AndGivesThemToBothCallbacks()
     {
-        var page = await OpenAsync("upload");
+        var page = await app.NewPageAsync("upload");
         await page.Locator("#upload input[type=file]").SetInputFilesAsync([await PngAsync(page, "large.png", 400, 200), await PngAsync(page, "haute.png", 150, 300)]);
 
         // The BrowserFileModel list: JPEG within MaxImgWidth x MaxImgHeight (100 x 100)
@@ -155,7 +145,7 @@ public class DisplayInputTests(ExampleAppFixture app)
     [Fact]
     public async Task InputFileUpload_RaisesErrorForAFileTooLarge()
     {
-        var page = await OpenAsync("upload");
+        var page = await app.NewPageAsync("upload");
         await page.Locator("#upload input[type=file]").SetInputFilesAsync(new FilePayload { Name = "gros.pdf", MimeType = "application/pdf", Buffer = new byte[2 * 1024 * 1024] });
         await Assertions.Expect(page.Locator("#upload-error")).ToHaveTextAsync("La taille d'un fichier ne doit pas dépasser 1 Mo.");
         await Assertions.Expect(page.Locator("#upload-files li")).ToHaveCountAsync(0);
@@ -163,7 +153,7 @@ public class DisplayInputTests(ExampleAppFixture app)
 
     private async Task<IPage> ModalAsync(string id)
     {
-        var page = await OpenAsync("report");
+        var page = await app.NewPageAsync("report");
         await page.ClickAsync("#" + id);
         await Assertions.Expect(page.Locator($"#{id}-modal .modal")).ToBeVisibleAsync();
         return page;

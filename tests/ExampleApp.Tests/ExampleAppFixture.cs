@@ -62,7 +62,7 @@ public sealed class ExampleAppFixture : IAsyncLifetime
     }
 
     /// <summary>
-    /// A new page in a context of its own (its own cookies and storage), on the example app
+    /// A new page in a context of its own (its own cookies and storage), on the example app once it has started
     /// </summary>
     public async Task<IPage> NewPageAsync(string path = "")
     {
@@ -70,6 +70,7 @@ public sealed class ExampleAppFixture : IAsyncLifetime
         context.SetDefaultTimeout(20_000);
         var page = await context.NewPageAsync();
         await page.GotoAsync(path);
+        await page.Locator("main h1").WaitForAsync();
         return page;
     }
 

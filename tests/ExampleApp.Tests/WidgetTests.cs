@@ -4,16 +4,6 @@ namespace ExampleApp.Tests;
 public class WidgetTests(ExampleAppFixture app)
 {
     /// <summary>
-    /// The widgets page, once the app has loaded (which takes longer than the default wait of an expectation)
-    /// </summary>
-    private async Task<IPage> WidgetsAsync()
-    {
-        var page = await app.NewPageAsync("widgets");
-        await page.Locator("h1").WaitForAsync();
-        return page;
-    }
-
-    /// <summary>
     /// Waits for the page to unload the app, then for the next load
     /// </summary>
     private static async Task ReloadedAsync(IPage page)
@@ -25,7 +15,7 @@ public class WidgetTests(ExampleAppFixture app)
     [Fact]
     public async Task Toast_ShowsHidesAndTellsWhetherItIsShown()
     {
-        var page = await WidgetsAsync();
+        var page = await app.NewPageAsync("widgets");
         await page.ClickAsync("#toast-show");
         await Assertions.Expect(page.Locator(".toast")).ToBeVisibleAsync();
         await page.ClickAsync("#toast-check");
@@ -40,7 +30,7 @@ public class WidgetTests(ExampleAppFixture app)
     [Fact]
     public async Task Carousel_GoesToASlideAndReportsIt()
     {
-        var page = await WidgetsAsync();
+        var page = await app.NewPageAsync("widgets");
         await page.ClickAsync("#carousel-to-last");
         await Assertions.Expect(page.Locator(".carousel-item").Nth(2)).ToHaveClassAsync("carousel-item active");
         await page.ClickAsync("#carousel-check");
@@ -51,7 +41,7 @@ public class WidgetTests(ExampleAppFixture app)
     [Fact]
     public async Task ScrollTopBtn_AppearsPastVisibleAtYAndScrollsToTheTop()
     {
-        var page = await WidgetsAsync();
+        var page = await app.NewPageAsync("widgets");
         await Assertions.Expect(page.Locator("#scroll-top")).ToBeHiddenAsync();
         await page.EvaluateAsync("window.scrollTo(0, 400)");
         await page.ClickAsync("#scroll-top");
@@ -63,7 +53,7 @@ public class WidgetTests(ExampleAppFixture app)
     [Fact]
     public async Task AudioInterop_PlaysTheExamplesSound()
     {
-        var page = await WidgetsAsync();
+        var page = await app.NewPageAsync("widgets");
         await page.ClickAsync("#audio-play");
         await Assertions.Expect(page.Locator("#audio-state")).ToHaveTextAsync("joué");
     }
@@ -82,7 +72,7 @@ public class WidgetTests(ExampleAppFixture app)
     [Fact]
     public async Task CultureSelector_SetsTheCookieOrTheQueryStringThatTheNextLoadUses()
     {
-        var page = await WidgetsAsync();
+        var page = await app.NewPageAsync("widgets");
         await Assertions.Expect(page.Locator("#culture-date")).ToHaveTextAsync("01/03/2024");
         await page.SelectOptionAsync("#culture-cookie select", "en");
         await ReloadedAsync(page);
