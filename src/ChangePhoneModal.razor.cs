@@ -67,7 +67,7 @@ namespace ELDELIA.Blazor.Components
             {
                 var name = typeof(PhoneModel).GetProperty(nameof(Model.PhoneNumber))!.GetCustomAttributes(typeof(DisplayAttribute), true).Cast<DisplayAttribute>().First().GetName();
 
-                DisplayErrors(nameof(Model.PhoneNumber), string.Format(Models.Resources.ValidationAttributeResx.Required, name));
+                DisplayErrors(nameof(Model.PhoneNumber), string.Format(string.IsNullOrWhiteSpace(Model.PhoneNumber) ? Models.Resources.ValidationAttributeResx.Required : Models.Resources.ValidationAttributeResx.Phone, name));
 
                 return;
             }

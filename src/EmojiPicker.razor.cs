@@ -351,13 +351,6 @@ public class EmojiPicker : ComponentBase
             var emojisRecent = await LocalStorage.GetItemAsync<List<EmojiItem>>("emoji-picker-recent");
             EmojisRecent = emojisRecent ?? [];
             EmojisRecentToSave = [.. EmojisRecent];
-
-            // The groups are assigned only when empty, so a later call keeps groups that are
-            // already set.
-            if (Emojis == null || !Emojis.Any())
-            {
-                Emojis = EmojiHelpers.EmojisGrouped;
-            }
         }
         catch
         {
@@ -365,6 +358,13 @@ public class EmojiPicker : ComponentBase
             // of items, clears the stored key. The next click then writes a new list from the
             // working copy.
             await LocalStorage.RemoveItemAsync("emoji-picker-recent");
+        }
+
+        // The groups are assigned only when empty, so a later call keeps groups that are
+        // already set.
+        if (Emojis == null || !Emojis.Any())
+        {
+            Emojis = EmojiHelpers.EmojisGrouped;
         }
     }
 

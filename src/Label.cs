@@ -64,8 +64,7 @@ namespace ELDELIA.Blazor.Components
                     if (memberMetaInfo is not null)
                     {
                         var displayMetarAttribute = memberMetaInfo.GetCustomAttribute(typeof(DisplayAttribute)) as DisplayAttribute;
-                        if (displayMetarAttribute?.ResourceType is not null)
-                            displayAttribute = displayMetarAttribute;
+                        displayAttribute = displayMetarAttribute;
                     }
                 }
             }

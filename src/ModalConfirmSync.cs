@@ -63,6 +63,7 @@ namespace ELDELIA.Blazor.Components
 			builder.AddComponentParameter(3, "NoText", _Options.NoText);
 			builder.AddComponentParameter(4, "YesClick", EventCallback.Factory.Create(this, OnYesClickAsync));
 			builder.AddComponentParameter(5, "YesCssClass", _Options.YesCssClass);
+			builder.AddComponentParameter(16, "NoCssClass", _Options.NoCssClass);
 			builder.AddComponentParameter(6, "Size", ModalSize.Default);
 			builder.AddComponentParameter(7, "Disabled", _IsLoading);
 			builder.AddComponentParameter(8, "CloseBtnOnBackdrop", CloseBtnOnBackdrop);

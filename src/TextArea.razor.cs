@@ -155,7 +155,7 @@ public partial class TextArea : ComponentBase, IDisposable
             // added twice.
             _WritingResetTimer.Elapsed += (sender, e) =>
             {
-                IsWriting = false;
+                _ = InvokeAsync(() => IsWriting = false);
             };
 
             _WritingEventTimer.Elapsed += (sender, e) =>

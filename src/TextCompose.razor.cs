@@ -275,12 +275,12 @@ public class TextCompose : ComponentBase
             builder.OpenElement(61, "label");
             // The label wraps a hidden file input and takes the click. It gets a disabled class
             // because a label has no disabled attribute of its own.
-            builder.AddAttribute(62, "class", "btn btn-sm px-1 " + (Disabled ? "disabled" : ""));
+            builder.AddAttribute(62, "class", "btn btn-sm px-1 " + (Disabled || _IsInputImageOpening ? "disabled" : ""));
             builder.AddAttribute(63, "onmousedown", "event.preventDefault();");
             builder.AddAttribute(64, CssScope);
             builder.OpenComponent<InputFile>(65);
             builder.AddComponentParameter(66, "OnChange", EventCallback.Factory.Create<InputFileChangeEventArgs>(this, OnInputImageChangeAsync));
-            builder.AddComponentParameter(67, "disabled", Disabled);
+            builder.AddComponentParameter(67, "disabled", Disabled || _IsInputImageOpening);
             builder.AddComponentParameter(68, "class", "input-file");
             builder.AddComponentParameter(69, "accept", "image/*");
             builder.AddComponentParameter(70, "multiple", true);

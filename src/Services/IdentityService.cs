@@ -334,7 +334,7 @@ namespace ELDELIA.Blazor.Components.Services
                 {
                     try
                     {
-                        userId = (T)Convert.ChangeType(stringId, typeof(T));
+                        userId = typeof(T) == typeof(Guid) ? (T)(object)Guid.Parse(stringId) : (T)Convert.ChangeType(stringId, typeof(T));
                     }
                     catch
                     {

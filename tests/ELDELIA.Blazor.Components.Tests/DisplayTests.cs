@@ -1,3 +1,4 @@
+using System.ComponentModel.DataAnnotations;
 using ELDELIA.Blazor.Components.Models;
 using ELDELIA.Blazor.Components.Models.Enums;
 using ELDELIA.Blazor.Components.Resources;
@@ -82,6 +83,21 @@ public class DisplayTests : AppTest
         Assert.Equal("RememberMe", label.GetAttribute("for"));
         Assert.Equal("Se souvenir de moi", label.TextContent);
         Assert.Equal("form-check-label", label.ClassName);
+
+        var note = new NoteModel();
+        Assert.Equal("Note", Render<Label>(p => p.Add(x => x.For, () => note.Text)).Find("label").TextContent);
+    }
+
+    [MetadataType(typeof(NoteMetadata))]
+    private class NoteModel
+    {
+        public string Text { get; set; } = string.Empty;
+    }
+
+    private class NoteMetadata
+    {
+        [Display(Name = "Note")]
+        public string Text { get; set; } = string.Empty;
     }
 
     [Fact]

@@ -68,4 +68,13 @@ public class EmojiPickerTests : AppTest
 
         Assert.Equal(("🍇", 4), Saved().Select(e => (e.Emoji, e.UseCount)).Single());
     }
+
+    [Fact]
+    public void EmojiPicker_shows_the_emojis_when_the_stored_recent_value_is_no_list()
+    {
+        var cut = RenderPicker([], """{"Emoji":"🍋"}""");
+
+        Assert.Equal(EmojiPickerResx.Smileys___Emotion, cut.Find("div.pt-2.small").TextContent);
+        Assert.Equal(Key, JSInterop.Invocations["localStorage.removeItem"].Single().Arguments[0]);
+    }
 }

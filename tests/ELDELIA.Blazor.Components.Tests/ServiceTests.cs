@@ -27,6 +27,8 @@ public class ServiceTests : AppTest
 
         Assert.Equal(42, Identity.GetUserId<int>(new ClaimsPrincipal(new ClaimsIdentity(claims, "cookie"))));
         Assert.Equal(0, Identity.GetUserId<int>(new ClaimsPrincipal(new ClaimsIdentity(claims))));
+        var id = Guid.NewGuid();
+        Assert.Equal(id, Identity.GetUserId<Guid>(new ClaimsPrincipal(new ClaimsIdentity([new Claim(ClaimTypes.NameIdentifier, id.ToString())], "cookie"))));
     }
 
     [Theory]
