@@ -317,10 +317,10 @@ public class EmojiPicker : ComponentBase
 
     /// <summary>
     /// The recent list's item of the clicked emoji (else the clicked item) is changed: its count goes
-    /// up by one and its last-use time is set to now in UTC. Remove then Add keeps the list from gaining a second entry for an item it
-    /// already holds. Sorting is by count descending, then by latest use, and only the first 40 are
-    /// kept. Example: with A at 3 uses and B at 1, clicking B twice gives B 3 uses and a later
-    /// time, so B moves ahead of A.
+    /// up by one and its last-use time is set to now in UTC. Remove then Add keeps the list from
+    /// gaining a second entry for an item it already holds. Sorting is by count descending, then by
+    /// latest use, and only the first 40 are kept. Example: with A at 3 uses and B at 1, clicking B
+    /// twice gives B 3 uses and a later time, so B moves ahead of A.
     /// </summary>
     private async Task SaveEmojiToRecentAsync(EmojiItem emoji)
     {

@@ -62,12 +62,15 @@ public sealed class ExampleAppFixture : IAsyncLifetime
     }
 
     /// <summary>
-    /// A new page in a context of its own (its own cookies and storage), on the example app once it has started
+    /// A new page in a context of its own (its own cookies and storage), on the example app once it has started;
+    /// prepare gives the context what it needs before the page opens (permissions, scripts)
     /// </summary>
-    public async Task<IPage> NewPageAsync(string path = "")
+    public async Task<IPage> NewPageAsync(string path = "", Func<IBrowserContext, Task>? prepare = null)
     {
         var context = await Browser.NewContextAsync(new() { BaseURL = BaseUrl, Locale = "fr-FR" });
         context.SetDefaultTimeout(20_000);
+        if (prepare is not null)
+            await prepare(context);
         var page = await context.NewPageAsync();
         await page.GotoAsync(path);
         await page.Locator("main h1").WaitForAsync();

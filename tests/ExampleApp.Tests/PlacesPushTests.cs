@@ -21,16 +21,14 @@ public class PlacesPushTests(ExampleAppFixture app)
         };
         """;
 
-    private async Task<IPage> PageAsync(string path, string? initScript = null, params string[] permissions)
-    {
-        var page = await app.NewPageAsync();
-        if (permissions.Length > 0)
-            await page.Context.GrantPermissionsAsync(permissions);
-        if (initScript is not null)
-            await page.AddInitScriptAsync(initScript);
-        await page.GotoAsync(path);
-        return page;
-    }
+    private Task<IPage> PageAsync(string path, string? initScript = null, params string[] permissions) =>
+        app.NewPageAsync(path, async context =>
+        {
+            if (permissions.Length > 0)
+                await context.GrantPermissionsAsync(permissions);
+            if (initScript is not null)
+                await context.AddInitScriptAsync(initScript);
+        });
 
     [Fact]
     public async Task Places_PickingASuggestion_SetsTheValue()
