@@ -20,10 +20,10 @@ public class ChangeEmailModal : ComponentBase
         builder.AddComponentParameter(2, "Title", Title);
         builder.AddComponentParameter(3, "YesText", YesText);
         builder.AddComponentParameter(4, "NoText", ChangeEmailModalResx.Cancel);
-        builder.AddComponentParameter(5, "YesClick", EventCallback.Factory.Create(this, new Func<Task>(OnYesClickAsync)));
+        builder.AddComponentParameter(5, "YesClick", EventCallback.Factory.Create(this, OnYesClickAsync));
         builder.AddComponentParameter(6, "Size", ModalSize.Default);
         builder.AddComponentParameter(7, "ValidationSummaryEnabled", ValidationSummaryEnabled);
-        builder.AddComponentParameter(8, "Show", EventCallback.Factory.Create(this, new Action(OnShow)));
+        builder.AddComponentParameter(8, "Show", EventCallback.Factory.Create(this, OnShow));
         builder.AddComponentParameter(9, "ChildContent", (RenderFragment)(body =>
         {
             if (DisplayEmailValidationText)
@@ -47,7 +47,7 @@ public class ChangeEmailModal : ComponentBase
             body.AddComponentParameter(21, "disabled", _IsLoading);
             body.AddComponentParameter(22, "class", "form-control");
             body.AddComponentParameter(23, "Value", Model.Email);
-            body.AddComponentParameter(24, "ValueChanged", EventCallback.Factory.Create<string>(this, new Action<string>(value => Model.Email = value)));
+            body.AddComponentParameter(24, "ValueChanged", EventCallback.Factory.Create<string>(this, value => Model.Email = value));
             body.AddComponentParameter(25, "ValueExpression", (Expression<Func<string>>)(() => Model.Email));
             body.CloseComponent();
 
@@ -88,7 +88,7 @@ public class ChangeEmailModal : ComponentBase
             footer.AddComponentParameter(48, "CssClass", "btn btn-primary event-change-email");
             footer.AddComponentParameter(49, "Disabled", _IsLoading);
             footer.AddComponentParameter(50, "IsLoading", _IsLoading);
-            footer.AddComponentParameter(51, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(OnYesClickAsync)));
+            footer.AddComponentParameter(51, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, OnYesClickAsync));
             footer.AddComponentParameter(52, "ChildContent", (RenderFragment)(content => content.AddContent(53, YesText)));
             footer.CloseComponent();
         }));

@@ -20,10 +20,10 @@ public class ChangePasswordModal : ComponentBase
         builder.AddComponentParameter(3, "YesText", ChangePasswordModalResx.Update);
         builder.AddComponentParameter(4, "YesCssClass", "event-change-password");
         builder.AddComponentParameter(5, "NoText", ChangePasswordModalResx.Cancel);
-        builder.AddComponentParameter(6, "YesClick", EventCallback.Factory.Create(this, new Func<Task>(OnYesClickAsync)));
+        builder.AddComponentParameter(6, "YesClick", EventCallback.Factory.Create(this, OnYesClickAsync));
         builder.AddComponentParameter(7, "Size", ModalSize.Default);
         builder.AddComponentParameter(8, "ValidationSummaryEnabled", ValidationSummaryEnabled);
-        builder.AddComponentParameter(9, "Show", EventCallback.Factory.Create(this, new Action(OnShow)));
+        builder.AddComponentParameter(9, "Show", EventCallback.Factory.Create(this, OnShow));
         builder.AddComponentParameter(10, "ChildContent", (RenderFragment)(body =>
         {
             if (CurrentPasswordVisible)
@@ -39,7 +39,7 @@ public class ChangePasswordModal : ComponentBase
                 body.AddComponentParameter(18, "class", "form-control");
                 body.AddComponentParameter(19, "autocomplete", "current-password");
                 body.AddComponentParameter(20, "Value", _Model.CurrentPassword);
-                body.AddComponentParameter(21, "ValueChanged", EventCallback.Factory.Create<string>(this, new Action<string>(value => _Model.CurrentPassword = value)));
+                body.AddComponentParameter(21, "ValueChanged", EventCallback.Factory.Create<string>(this, value => _Model.CurrentPassword = value));
                 body.AddComponentParameter(22, "ValueExpression", (Expression<Func<string>>)(() => _Model.CurrentPassword));
                 body.CloseComponent();
 
@@ -65,7 +65,7 @@ public class ChangePasswordModal : ComponentBase
             body.AddComponentParameter(36, "class", "form-control");
             body.AddComponentParameter(37, "autocomplete", "new-password");
             body.AddComponentParameter(38, "Value", _Model.Password);
-            body.AddComponentParameter(39, "ValueChanged", EventCallback.Factory.Create<string>(this, new Action<string>(value => _Model.Password = value)));
+            body.AddComponentParameter(39, "ValueChanged", EventCallback.Factory.Create<string>(this, value => _Model.Password = value));
             body.AddComponentParameter(40, "ValueExpression", (Expression<Func<string>>)(() => _Model.Password));
             body.CloseComponent();
 
@@ -90,7 +90,7 @@ public class ChangePasswordModal : ComponentBase
             body.AddComponentParameter(55, "class", "form-control");
             body.AddComponentParameter(56, "autocomplete", "new-password");
             body.AddComponentParameter(57, "Value", _Model.PasswordConfirm);
-            body.AddComponentParameter(58, "ValueChanged", EventCallback.Factory.Create<string>(this, new Action<string>(value => _Model.PasswordConfirm = value)));
+            body.AddComponentParameter(58, "ValueChanged", EventCallback.Factory.Create<string>(this, value => _Model.PasswordConfirm = value));
             body.AddComponentParameter(59, "ValueExpression", (Expression<Func<string>>)(() => _Model.PasswordConfirm));
             body.CloseComponent();
 

@@ -69,7 +69,7 @@ namespace ELDELIA.Blazor.Components
             builder.AddAttribute(5, "Content", (RenderFragment<ForgotPasswordResetModel>)(context => content =>
             {
                 content.OpenComponent<Password>(6);
-                content.AddComponentParameter(7, "Model", (PasswordModel)Model);
+                content.AddComponentParameter(7, "Model", Model);
                 content.AddComponentParameter(8, "Disabled", _IsLoading);
                 content.CloseComponent();
             }));

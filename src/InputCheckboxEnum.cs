@@ -79,7 +79,7 @@ public class InputCheckboxEnum<T> : ComponentBase where T : Enum
 					__builder.AddAttribute(3, "class", "form-check-input");
 					__builder.AddAttribute(4, "type", "checkbox");
 					__builder.AddAttribute(5, "id", uid);
-					__builder.AddAttribute(6, "value", (object)value);
+					__builder.AddAttribute(6, "value", value);
 					__builder.AddAttribute(7, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, e => OnSelectionChange(value, e)));
 					__builder.AddAttribute(8, "checked", Values.Contains(value));
 					__builder.AddAttribute(9, "disabled", Disabled);

@@ -55,7 +55,7 @@ public class InputRadioEnum<T> : ComponentBase where T : Enum
 				__builder.AddAttribute(4, "type", "radio");
 				__builder.AddAttribute(5, "name", GroupName);
 				__builder.AddAttribute(6, "id", uid);
-				__builder.AddAttribute(7, "value", (object)value);
+				__builder.AddAttribute(7, "value", value);
 				__builder.AddAttribute(8, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, e => OnSelectionChange(value)));
 				__builder.AddAttribute(9, "checked", Equals(value, Value));
 				__builder.AddMultipleAttributes(10, AdditionalAttributes);

@@ -178,7 +178,7 @@ namespace ELDELIA.Blazor.Components
 			};
 
 			builder.OpenComponent<ModalConfirm>(0);
-			builder.AddComponentParameter(1, "ForceDefaultFooterContent", (bool?)(FooterContent == null));
+			builder.AddComponentParameter(1, "ForceDefaultFooterContent", FooterContent == null);
 			builder.AddComponentParameter(2, "Size", Size);
 			builder.AddComponentParameter(3, "Fullscreen", Fullscreen);
 			builder.AddComponentParameter(4, "Scrollable", Scrollable);

@@ -53,7 +53,7 @@ public class Password : ComponentBase
         __builder.AddComponentParameter(7, "class", "form-control");
         __builder.AddComponentParameter(8, "autocomplete", "new-password");
         __builder.AddComponentParameter(9, "Value", Model.Password);
-        __builder.AddComponentParameter(10, "ValueChanged", EventCallback.Factory.Create<string>((object)this, (Action<string>)(__value => Model.Password = __value)));
+        __builder.AddComponentParameter(10, "ValueChanged", EventCallback.Factory.Create<string>(this, __value => Model.Password = __value));
         __builder.AddComponentParameter(11, "ValueExpression", (Expression<Func<string>>)(() => Model.Password));
         __builder.CloseComponent();
         __builder.AddMarkupContent(12, "\r\n    ");
@@ -76,7 +76,7 @@ public class Password : ComponentBase
         __builder.AddComponentParameter(26, "class", "form-control");
         __builder.AddComponentParameter(27, "autocomplete", "new-password");
         __builder.AddComponentParameter(28, "Value", Model.PasswordConfirm);
-        __builder.AddComponentParameter(29, "ValueChanged", EventCallback.Factory.Create<string>((object)this, (Action<string>)(__value => Model.PasswordConfirm = __value)));
+        __builder.AddComponentParameter(29, "ValueChanged", EventCallback.Factory.Create<string>(this, __value => Model.PasswordConfirm = __value));
         __builder.AddComponentParameter(30, "ValueExpression", (Expression<Func<string>>)(() => Model.PasswordConfirm));
         __builder.CloseComponent();
         __builder.AddMarkupContent(31, "\r\n    ");

@@ -49,9 +49,9 @@ public partial class ScrollTopBtn : ComponentBase, IAsyncDisposable
         __builder.OpenElement(0, "button");
         __builder.AddAttribute(1, "type", "button");
         // The "visible" class is present only while the last visibility report from JS was true.
-        __builder.AddAttribute(2, "class", "btn " + (_Visible ? "visible" : String.Empty) + "");
+        __builder.AddAttribute(2, "class", "btn " + (_Visible ? "visible" : String.Empty));
         __builder.AddAttribute(3, "disabled", Disabled);
-        __builder.AddMultipleAttributes(4, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Collections.Generic.IEnumerable<System.Collections.Generic.KeyValuePair<string, object>>>(AdditionalAttributes));
+        __builder.AddMultipleAttributes(4, AdditionalAttributes);
         __builder.AddAttribute(5, "onclick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, OnClickAsync));
         __builder.AddMarkupContent(6, "<i class=\"bi bi-chevron-up\"></i>");
         __builder.CloseElement();
