@@ -285,7 +285,7 @@ public partial class InputFileUpload : ComponentBase
                 // Each InputFile is bound to OnInputFileChangeAsync and receives the accept,
                 // disabled and multiple attributes from the parameters.
                 __builder.OpenComponent<global::Microsoft.AspNetCore.Components.Forms.InputFile>(12);
-                __builder.AddComponentParameter(13, "OnChange", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<Microsoft.AspNetCore.Components.Forms.InputFileChangeEventArgs>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Forms.InputFileChangeEventArgs>(this, OnInputFileChangeAsync)));
+                __builder.AddComponentParameter(13, "OnChange", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Forms.InputFileChangeEventArgs>(this, OnInputFileChangeAsync));
                 __builder.AddComponentParameter(14, "class", "input-file");
                 __builder.AddComponentParameter(15, "accept", Accept);
                 __builder.AddComponentParameter(16, "disabled", Disabled);
@@ -344,7 +344,7 @@ public partial class InputFileUpload : ComponentBase
                     __builder.AddMarkupContent(32, "<svg viewBox=\"0 0 24 24\" width=\"20\" height=\"20\" fill=\"currentColor\"><path d=\"M1.816 15.556v.002c0 1.502.584 2.912 1.646 3.972s2.472 1.647 3.974 1.647a5.58 5.58 0 0 0 3.972-1.645l9.547-9.548c.769-.768 1.147-1.767 1.058-2.817-.079-.968-.548-1.927-1.319-2.698-1.594-1.592-4.068-1.711-5.517-.262l-7.916 7.915c-.881.881-.792 2.25.214 3.261.959.958 2.423 1.053 3.263.215l5.511-5.512c.28-.28.267-.722.053-.936l-.244-.244c-.191-.191-.567-.349-.957.04l-5.506 5.506c-.18.18-.635.127-.976-.214-.098-.097-.576-.613-.213-.973l7.915-7.917c.818-.817 2.267-.699 3.23.262.5.501.802 1.1.849 1.685.051.573-.156 1.111-.589 1.543l-9.547 9.549a3.97 3.97 0 0 1-2.829 1.171 3.975 3.975 0 0 1-2.83-1.173 3.973 3.973 0 0 1-1.172-2.828c0-1.071.415-2.076 1.172-2.83l7.209-7.211c.157-.157.264-.579.028-.814L11.5 4.36a.572.572 0 0 0-.834.018l-7.205 7.207a5.577 5.577 0 0 0-1.645 3.971z\"></path></svg>");
                 }
                 __builder.OpenComponent<global::Microsoft.AspNetCore.Components.Forms.InputFile>(33);
-                __builder.AddComponentParameter(34, "OnChange", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<Microsoft.AspNetCore.Components.Forms.InputFileChangeEventArgs>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Forms.InputFileChangeEventArgs>(this, OnInputFileChangeAsync)));
+                __builder.AddComponentParameter(34, "OnChange", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Forms.InputFileChangeEventArgs>(this, OnInputFileChangeAsync));
                 __builder.AddComponentParameter(35, "class", "input-file");
                 __builder.AddComponentParameter(36, "accept", Accept);
                 __builder.AddComponentParameter(37, "disabled", Disabled);
