@@ -144,15 +144,15 @@ public class Avatar : ComponentBase
     {
         get
         {
-            int td = 19;
+            int statusSize = 19;
 
-            double result = (Size ?? DEFAULT_SIZE) / (double)100;
-            td = (int)(td * result);
+            double scale = (Size ?? DEFAULT_SIZE) / 100.0;
+            statusSize = (int)(statusSize * scale);
 
-            if (td < MIN_STATUS_SIZE)
-                td = MIN_STATUS_SIZE;
+            if (statusSize < MIN_STATUS_SIZE)
+                statusSize = MIN_STATUS_SIZE;
 
-            return td;
+            return statusSize;
         }
     }
 
@@ -160,12 +160,12 @@ public class Avatar : ComponentBase
     {
         get
         {
-            int td = 6;
+            int right = 6;
 
             if (StatusSize <= MIN_STATUS_SIZE)
-                td = 6;
+                right = 6;
 
-            return td;
+            return right;
         }
     }
 
@@ -173,13 +173,13 @@ public class Avatar : ComponentBase
     {
         get
         {
-            int td = 6;
+            int bottom = 6;
 
             if (StatusSize <= MIN_STATUS_SIZE)
-                td = 3;
+                bottom = 3;
 
 
-            return td;
+            return bottom;
         }
     }
     #endregion

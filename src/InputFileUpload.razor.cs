@@ -146,18 +146,18 @@ public partial class InputFileUpload : ComponentBase
                 // them.
                 foreach (var browserFile in e.GetMultipleFiles(MaxAllowedFiles))
                 {
-                    var fb = await InputFileService.GetBrowserFileAsync(browserFile, MaxFileSize, MaxImgWidth, MaxImgHeight);
-                    browserFiles.Add(fb);
+                    var processedFile = await InputFileService.GetBrowserFileAsync(browserFile, MaxFileSize, MaxImgWidth, MaxImgHeight);
+                    browserFiles.Add(processedFile);
                     // The multipart part is only built when someone listens for it, which avoids
                     // copying every file's bytes into a second container for nothing.
                     if (UploadMultipartFormDataContent.HasDelegate)
                     {
-                        var streamContent = new ByteArrayContent(fb.Data);
-                        streamContent.Headers.ContentType = new MediaTypeHeaderValue(fb.ContentType);
+                        var fileContent = new ByteArrayContent(processedFile.Data);
+                        fileContent.Headers.ContentType = new MediaTypeHeaderValue(processedFile.ContentType);
                         // The field name is passed with its own quotes, so the part's
-                        // Content-Disposition carries name="files", and fb.Name becomes the
+                        // Content-Disposition carries name="files", and processedFile.Name becomes the
                         // filename.
-                        content.Add(streamContent, "\"files\"", fb.Name);
+                        content.Add(fileContent, "\"files\"", processedFile.Name);
                     }
                 }
                 // Callbacks run only after every file was read, so a failure on any file means

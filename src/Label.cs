@@ -63,8 +63,7 @@ namespace ELDELIA.Blazor.Components
                     //  Find the DisplayAttribute at the class metadata's property
                     if (memberMetaInfo is not null)
                     {
-                        var displayMetarAttribute = memberMetaInfo.GetCustomAttribute(typeof(DisplayAttribute)) as DisplayAttribute;
-                        displayAttribute = displayMetarAttribute;
+                        displayAttribute = memberMetaInfo.GetCustomAttribute(typeof(DisplayAttribute)) as DisplayAttribute;
                     }
                 }
             }

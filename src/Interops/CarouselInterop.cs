@@ -8,7 +8,7 @@ public class CarouselInterop : BaseInterop
         : base(jsRuntime, "carouselInterop.js")
     { }
 
-    public async Task<IJSObjectReference> InitializeAsync<TIem>(string id, DotNetObjectReference<Carousel<TIem>> currentComponentReference, bool addListeners)
+    public async Task<IJSObjectReference> InitializeAsync<TItem>(string id, DotNetObjectReference<Carousel<TItem>> currentComponentReference, bool addListeners)
     {
         var module = await ModuleTask.Value;
         return await module.InvokeAsync<IJSObjectReference>("initialize", id, currentComponentReference, addListeners);
